@@ -138,9 +138,8 @@ namespace Assets.TheDemo.Scripts.General
 
             for (int i = 0; i < numVertices; ++i)
             {
-                // Converts the ring position to an angle for each point; the division is by a
-                // value between -1 and 0, not the usual i / n.
-                float angle = 360f / ((float)i / numVertices - 1f) * Mathf.Deg2Rad;
+                // Point i sits at i / n of a full turn, so the points go evenly round the circle.
+                float angle = 360f * ((float)i / numVertices) * Mathf.Deg2Rad;
                 Vector3 circlePoint = new Vector3(Mathf.Sin(angle), 0, Mathf.Cos(angle));
                 _shapePoints.Add(circlePoint);
             }
