@@ -45,8 +45,6 @@ namespace Velocity.Code.Util
             // if change in camera index, set the cameras and priority accordingly
             if (CameraIndex != _previousCameraIndex)
             {
-                // Reapplies every frame while the indices differ, since _previousCameraIndex is
-                // never updated here.
                 for (int i = 0; i < Cameras.Count; i++)
                 {
                     if (i == CameraIndex)
@@ -54,6 +52,7 @@ namespace Velocity.Code.Util
                     else
                         Cameras[i].Priority = 0;
                 }
+                _previousCameraIndex = CameraIndex;
             }
         }
     }
