@@ -36,9 +36,7 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
 
                 for (int i = 0; i < _numAttractors; ++i)
                 {
-                    // Reading .mesh gives a per-object mesh instance; the sharedMesh fetched above
-                    // is left unused.
-                    var position = GetRandomPointOnMeshSurface(item.mesh, item.gameObject.transform);
+                    var position = GetRandomPointOnMeshSurface(sharedMesh, item.gameObject.transform);
                     _attractors.Add(new SCAttractor(position, _attractorInfluenceDistance));
                 }
             }
@@ -46,8 +44,8 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
         }
 
         /// <summary>
-        /// Only the assigned start transforms become roots, so with an empty array nothing ever
-        /// grows.
+        /// The assigned start transforms become roots; with none, roots go to random points on the
+        /// surfaces of random meshes in the hierarchy.
         /// </summary>
         protected override void GenerateInitialNodes()
         {
@@ -58,6 +56,16 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
             foreach (var item in _startNodes)
             {
                 _nodes.Add(new SCNode(item.position, -1, -1));
+            }
+
+            if (_startNodes.Length > 0 || _hierarchyRoot == null)
+                return;
+
+            var meshFilters = _hierarchyRoot.GetComponentsInChildren<MeshFilter>();
+            for (int i = 0; i < _numInitialNodes; ++i)
+            {
+                var item = meshFilters[Random.Range(0, meshFilters.Length)];
+                _nodes.Add(new SCNode(GetRandomPointOnMeshSurface(item.sharedMesh, item.gameObject.transform), -1, -1));
             }
         }
 

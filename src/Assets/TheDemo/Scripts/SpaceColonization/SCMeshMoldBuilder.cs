@@ -64,10 +64,10 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
             randBaryCoord /= (randBaryCoord.x + randBaryCoord.y + randBaryCoord.z);
 
             //get Y value of bottom plane!
-            float bottomPlaneHeight = _mesh.bounds.min.y + (_mesh.bounds.size.y * _bottomHeightTreshold);
+            float bottomPlaneHeight = (_mesh.bounds.min.y + (_mesh.bounds.size.y * _bottomHeightTreshold)) * _meshSizeMultiplier;
 
-            // The bottom plane is taken from the unscaled mesh bounds while X and Z use the size
-            // multiplier, so with a multiplier other than 1 the height does not scale with them.
+            // The bottom plane is scaled by the size multiplier like X and Z, so it lies on the
+            // scaled mesh.
             Vector3 randomPointOnSourceSurface = new Vector3(
                 (vertexes[0].x * randBaryCoord.x + vertexes[1].x * randBaryCoord.y + vertexes[2].x * randBaryCoord.z),
                 bottomPlaneHeight,
