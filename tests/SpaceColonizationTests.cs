@@ -26,6 +26,72 @@ namespace Tests
             Assert.Empty(builder.Attractors);
         }
 
+        [Theory]
+        [InlineData(true, 2)]
+        [InlineData(false, 0)]
+        public void BehaviourStepsEachFrameWhenAutoSimulating(bool autoSimulate, int grownInTwoFrames)
+        {
+            var builder = Host.Set(new SCTreeBuilder(), ("_numAttractors", 1), ("_treeBoundsRange", 0f), ("_treeRootPosition", new Vector3(0f, 2f, 0f)));
+            var behaviour = Host.Create<SpaceColonizationBehaviour>("Tree", ("_system", builder), ("_autoSimulate", autoSimulate));
+            Host.Frame(0.1f);
+            Assert.Empty(behaviour.Nodes);
+
+            Host.PressButton(behaviour, "Initialize");
+            Host.Frame(0.1f);
+            Host.Frame(0.1f);
+            Assert.Equal(1 + grownInTwoFrames, behaviour.Nodes.Count);
+        }
+
+        [Theory]
+        [InlineData(false, 4)]
+        [InlineData(true, 3)]
+        public void OpenSystemPullsOnlyTheClosestNode(bool open, int nodesAfterStep)
+        {
+            var system = Host.Set(new SCTreeBuilder(), ("_isOpenSystem", open), ("_numAttractors", 1), ("_treeBoundsRange", 0f), ("_treeRootPosition", new Vector3(0f, 1f, 0f)));
+            system.Initialize();
+            system.Nodes.Add(new SCNode(new Vector3(0f, 2f, 0f), -1, -1));
+            system.SimulateStep();
+
+            Assert.Equal(nodesAfterStep, system.Nodes.Count);
+            Near(new Vector3(0f, 0.9f, 0f), system.Nodes[2].Position);
+        }
+
+        [Theory]
+        [InlineData(0.5f, 0)]
+        [InlineData(0f, 2)]
+        public void NodesWithinKillDistanceRemoveTheirAttractors(float killDistance, int attractorsLeft)
+        {
+            var system = Host.Set(new SCTreeBuilder(), ("_numAttractors", 2), ("_treeBoundsRange", 0f), ("_treeRootPosition", new Vector3(0f, 0.55f, 0f)), ("_attractorKillDistance", killDistance));
+            system.Initialize();
+            system.SimulateStep();
+
+            Assert.Equal(attractorsLeft, system.Attractors.Count());
+            Assert.Equal(1, system.MaxDepth);
+            Assert.Equal(1, system.Nodes[0].GetChildDepth());
+        }
+
+        [Fact]
+        public void GroundVinesStartFromOneRootOrFromRandomPointsInTheBounds()
+        {
+            var one = Host.Set(new SCGroundVinesBuilder(), ("_treeRootPosition", new Vector3(1f, -7.5f, 2f)));
+            one.Initialize();
+            Assert.Equal(new Vector3(1f, -7.5f, 2f), Assert.Single(one.Nodes).Position);
+
+            var several = Host.Set(new SCGroundVinesBuilder(), ("_numberOfRootNodes", 3), ("_numAttractors", 30), ("_bounds", new Bounds(Vector3.one, Vector3.one * 2f)));
+            several.Initialize();
+            Assert.Equal(3, several.Nodes.Count);
+            Assert.All(several.Nodes.Select(n => n.Position).Concat(several.Attractors.Select(a => a.Position)), p =>
+                Assert.True(p.x >= 0f && p.x <= 2f && p.y >= 0f && p.y <= 2f && p.z >= 0f && p.z <= 2f, p.ToString()));
+        }
+
+        [Fact]
+        public void SphericalVinesPutAttractorsOnTheShell()
+        {
+            var system = Host.Set(new SCGroundVinesBuilderSpherical(), ("_radius", 4f), ("_numAttractors", 30));
+            system.Initialize();
+            Assert.All(system.Attractors, a => Assert.Equal(4f, Vector3.Distance(Vector3.zero, a.Position), 4));
+        }
+
         [Fact]
         public void MeshMoldRootsSitOnTheScaledBottomPlane()
         {
