@@ -60,10 +60,7 @@ namespace UnityEngine
         {
             var component = (T)Activator.CreateInstance(typeof(T), true);
             if (component is Transform)
-            {
-                Host.Live.Remove(_components[0]);
-                _components.RemoveAt(0);
-            }
+                Detach(_components[0]);
 
             Attach(component);
             return component;

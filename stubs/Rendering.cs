@@ -163,9 +163,12 @@ namespace UnityEngine.Rendering.HighDefinition
     {
     }
 
+    /// <summary>
+    /// Set up once before its first frame, rendered while active, and cleaned up when the play ends.
+    /// </summary>
     public abstract class CustomPostProcessVolumeComponent : VolumeComponent
     {
-        internal bool _setUp;
+        private bool _setUp;
 
         public abstract CustomPostProcessInjectionPoint injectionPoint { get; }
 
@@ -177,6 +180,24 @@ namespace UnityEngine.Rendering.HighDefinition
 
         public virtual void Cleanup()
         {
+        }
+
+        internal void Run(CommandBuffer cmd, RTHandle source, RTHandle destination)
+        {
+            if (!_setUp)
+            {
+                _setUp = true;
+                Setup();
+            }
+            if (this is IPostProcessComponent component && component.IsActive())
+                Render(cmd, new HDCamera(), source, destination);
+        }
+
+        internal void Release()
+        {
+            if (_setUp)
+                Cleanup();
+            _setUp = false;
         }
     }
 
