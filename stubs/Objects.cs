@@ -418,6 +418,14 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>
+    /// Serializes the field as a reference, so that it may hold a subclass of an abstract type.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeReference : Attribute
+    {
+    }
+
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HeaderAttribute : Attribute
     {

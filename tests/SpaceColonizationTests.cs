@@ -14,6 +14,7 @@ namespace Tests
             var root = new Vector3(0f, 2f, 0f);
             var builder = Host.Set(new SCTreeBuilder(), ("_numAttractors", 20), ("_treeBoundsRange", 0.4f), ("_treeRootPosition", root));
             var behaviour = Host.Create<SpaceColonizationBehaviour>("Tree", ("_system", builder));
+            Host.Create<SpaceColonizationBehaviour>("Without a system");
             Host.Frame(0.1f);
 
             Host.PressButton(behaviour, "Initialize");
@@ -71,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void GroundVinesStartFromOneRootOrFromRandomPointsInTheBounds()
+        public void GroundVinesStartFromOneRootOrFromRandomPointsOnTheBottomOfTheBounds()
         {
             var one = Host.Set(new SCGroundVinesBuilder(), ("_treeRootPosition", new Vector3(1f, -7.5f, 2f)));
             one.Initialize();
@@ -80,6 +81,7 @@ namespace Tests
             var several = Host.Set(new SCGroundVinesBuilder(), ("_numberOfRootNodes", 3), ("_numAttractors", 30), ("_bounds", new Bounds(Vector3.one, Vector3.one * 2f)));
             several.Initialize();
             Assert.Equal(3, several.Nodes.Count);
+            Assert.All(several.Nodes, n => Assert.Equal(0f, n.Position.y));
             Assert.All(several.Nodes.Select(n => n.Position).Concat(several.Attractors.Select(a => a.Position)), p =>
                 Assert.True(p.x >= 0f && p.x <= 2f && p.y >= 0f && p.y <= 2f && p.z >= 0f && p.z <= 2f, p.ToString()));
         }

@@ -54,11 +54,12 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
             }
             else
             {
-                // Roots use the same random point as the attractors, so they may appear anywhere
-                // in the bounds, not only on the bottom.
+                // Roots take a random point like the attractors, moved down onto the bottom of the
+                // bounds.
                 for (int i = 0; i < _numberOfRootNodes; ++i)
                 {
                     var position = GetRandomPoint();
+                    position.y = _bounds.min.y;
 
                     _nodes.Add(new SCNode(position, -1, -1));
                 }

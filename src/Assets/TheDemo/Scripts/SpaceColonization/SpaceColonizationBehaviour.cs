@@ -11,7 +11,7 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
     /// </summary>
     public class SpaceColonizationBehaviour : MonoBehaviour
     {
-        [SerializeField] private SpaceColonizationSystem _system;
+        [SerializeReference] private SpaceColonizationSystem _system;
         [SerializeField] private bool _autoSimulate;
 
         /// <summary>
@@ -55,8 +55,8 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
 
         private void Update()
         {
-            // Reads the system without a null check, unlike the buttons above.
-            if (_system.IsInitialized == false)
+            // Does nothing until a system is assigned, like the buttons above.
+            if (_system == null || _system.IsInitialized == false)
                 return;
 
             if (_system.Nodes == null || _system.Attractors == null)
