@@ -69,6 +69,13 @@ public class AttractorGenerator : MonoBehaviour
         if (attractorCompute == null || attractorBuffer == null)
             return;
 
+        // The step count may change while playing; the buffer follows it.
+        if (attractorBuffer.count != steps)
+        {
+            attractorBuffer.Dispose();
+            attractorBuffer = new GraphicsBuffer(GraphicsBuffer.Target.Structured, steps, sizeof(float) * 3);
+        }
+
         // Set compute shader parameters
         attractorCompute.SetFloat("_Sigma", sigma);
         attractorCompute.SetFloat("_Rho", rho);

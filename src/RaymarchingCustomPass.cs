@@ -18,6 +18,7 @@ public class RaymarchingCustomPass : CustomPass
     public float intensityMultiplier = 1f;
     
     private MaterialPropertyBlock materialPropertyBlock;
+    private Material createdMaterial;
 
     protected override void Setup(UnityEngine.Rendering.ScriptableRenderContext renderContext, UnityEngine.Rendering.CommandBuffer cmd)
     {
@@ -33,6 +34,7 @@ public class RaymarchingCustomPass : CustomPass
             if (shader != null)
             {
                 customPassMaterial = new Material(shader);
+                createdMaterial = customPassMaterial;
             }
         }
     }
@@ -78,11 +80,11 @@ public class RaymarchingCustomPass : CustomPass
 
     protected override void Cleanup()
     {
-        if (customPassMaterial != null)
+        if (createdMaterial != null)
         {
-            // This also destroys a material assigned in the inspector, not only one created in
-            // Setup.
-            UnityEngine.Object.Destroy(customPassMaterial);
+            // Only the material created in Setup is destroyed, not one assigned in the inspector;
+            // DestroyImmediate also works in edit mode.
+            UnityEngine.Object.DestroyImmediate(createdMaterial);
         }
     }
 }

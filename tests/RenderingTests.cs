@@ -26,8 +26,15 @@ namespace Tests
             Assert.Equal(500, effect.Properties["AttractorSteps"]);
             Assert.True(effect.Playing);
 
-            Object.Destroy(generator.gameObject);
+            generator.steps = 800;
+            generator.GenerateAttractor();
+            var resized = (GraphicsBuffer)compute.Properties["_AttractorBuffer"];
+            Assert.Equal(800, resized.count);
+            Assert.Same(resized, effect.Properties["AttractorBuffer"]);
             Assert.False(buffer.IsValid());
+
+            Object.Destroy(generator.gameObject);
+            Assert.False(resized.IsValid());
         }
 
         [Theory]
@@ -100,6 +107,14 @@ namespace Tests
             Assert.Equal(50f, draw.Properties.Properties["_MaxDistance"]);
             Assert.Equal(1f, ((Vector4)draw.Properties.Properties["_DirectionalLightDirection"]).x, 4);
             Assert.Equal((Host.CameraColor, Host.CameraDepth, 0), (draw.ColorTarget, draw.DepthTarget, draw.ShaderPass));
+
+            // Cleanup destroys the material that Setup made, not one assigned in the inspector.
+            var assigned = new Material(null);
+            Host.Add(new RaymarchingCustomPass { customPassMaterial = assigned, raymarchingRenderer = renderer });
+            Host.Frame(0.1f);
+            Host.Reset();
+            Assert.True(draw.Material._destroyed);
+            Assert.False(assigned._destroyed);
         }
 
         [Fact]
