@@ -75,6 +75,20 @@ namespace Tests
         }
 
         [Fact]
+        public void PausedTraverserGoesOnAlongTheNewPathAfterResume()
+        {
+            var traverser = Host.Create<ParticlePathTraverser>("Traverser", ("_speed", 5f));
+            traverser.Run(Path);
+            Host.Frame(3f);
+            traverser.Pause();
+
+            traverser.UpdatePointData(new List<Vector3> { Vector3.zero, new Vector3(10f, 4f, 0f), new Vector3(10f, 20f, 0f) });
+            traverser.Resume();
+            Host.Frame(1f);
+            Near(new Vector3(10f, 9f, 0f), traverser.transform.position);
+        }
+
+        [Fact]
         public void UpdatePointDataSnapsToTheNearestPointOrKeepsProgressWhenFiltered()
         {
             var traverser = Host.Create<ParticlePathTraverser>("Traverser", ("_speed", 5f));
@@ -116,6 +130,14 @@ namespace Tests
             traverser.UpdatePointData(null);
             Assert.Equal(3, traverser.TotalPoints);
             Assert.True(traverser.IsTraversing);
+
+            // A start index on the last point leaves one point after filtering.
+            var late = Host.Create<ParticlePathTraverser>("Late", ("_startIndex", 2));
+            late.Run(new List<Vector3> { Vector3.zero, Vector3.one, Vector3.zero, new Vector3(4f, 0f, 0f) });
+            late.Run(Path);
+            late.UpdatePointData(Path);
+            Assert.Equal(2, late.TotalPoints);
+            Assert.Equal(4f, late.TotalPathLength, 4);
         }
 
         [Fact]
@@ -137,6 +159,17 @@ namespace Tests
             Assert.Equal(4f, handler.GetValue(generator, "seedPosition.y"));
             Assert.Contains("seedPosition.z", handler.GetSupportedProperties(generator));
             Assert.Equal("AttractorGenerator.sigma", handler.GetDisplayName(generator, "sigma"));
+
+            var blender = Host.Create<Blender>("Blender");
+            Assert.Contains("mode", handler.GetSupportedProperties(blender));
+            handler.SetValue(blender, "mode", 1f);
+            Assert.Equal(GradientMode.Fixed, blender.mode);
+            Assert.Equal(1f, handler.GetValue(blender, "mode"));
+        }
+
+        private class Blender : MonoBehaviour
+        {
+            public GradientMode mode;
         }
 
         [Fact]

@@ -407,6 +407,7 @@ namespace Velocity.Code.EditorTools
                 int i => i,
                 double d => (float)d,
                 bool b => b ? 1f : 0f,
+                Enum e => Convert.ToSingle(e),
                 _ => 0f
             };
         }
@@ -419,6 +420,8 @@ namespace Velocity.Code.EditorTools
             if (targetType == typeof(double)) return (double)value;
             // Threshold 0.5 matches the 0/1 that ConvertToFloat produces for booleans.
             if (targetType == typeof(bool)) return value > 0.5f;
+            // An enum takes the member whose number the value rounds to.
+            if (targetType.IsEnum) return Enum.ToObject(targetType, Mathf.RoundToInt(value));
             // Any other type receives the boxed float unchanged.
             return value;
         }

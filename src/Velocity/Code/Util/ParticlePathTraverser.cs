@@ -63,10 +63,19 @@ namespace Velocity.Code.Util
             }
 
             // Create a copy of the path points
+            var previousPoints = _pathPoints;
             _pathPoints = new List<Vector3>(pathPoints);
 
             // Apply index filtering
             ApplyIndexFiltering();
+
+            // The indices may leave fewer than two points; then the previous path stays too.
+            if (_pathPoints.Count < 2)
+            {
+                Debug.LogError("Need at least 2 points to traverse!");
+                _pathPoints = previousPoints;
+                return;
+            }
 
             // Calculate cumulative distances for smooth movement
             CalculateCumulativeDistances();
@@ -94,22 +103,32 @@ namespace Velocity.Code.Util
             }
 
             // Store current state
-            bool wasTraversing = _isTraversing;
+            // A paused path is carried over too, so that Resume goes on along the new one.
+            bool hadPath = _cumulativeDistances != null;
             // Captured before the path is replaced so the nearest new point can be found.
             Vector3 currentPosition = transform.position;
             float currentProgress = 0f;
 
-            if (wasTraversing && _totalPathLength > 0f)
+            if (_totalPathLength > 0f)
             {
                 currentProgress = _currentDistance / _totalPathLength;
             }
 
             // Update path
+            var previousPoints = _pathPoints;
             _pathPoints = new List<Vector3>(newPathPoints);
             ApplyIndexFiltering();
+
+            if (_pathPoints.Count < 2)
+            {
+                Debug.LogError("Need at least 2 points to update!");
+                _pathPoints = previousPoints;
+                return;
+            }
+
             CalculateCumulativeDistances();
 
-            if (wasTraversing)
+            if (hadPath)
             {
                 // Compares the unfiltered input count with the filtered count, so this branch runs
                 // only when filtering removed nothing.
@@ -144,7 +163,6 @@ namespace Velocity.Code.Util
                     }
                 }
 
-                _isTraversing = true;
                 UpdatePosition();
             }
         }
