@@ -169,7 +169,7 @@ namespace Tests
 
         private class Blender : MonoBehaviour
         {
-            public GradientMode mode;
+            public GradientMode mode = GradientMode.Blend;
         }
 
         [Fact]
