@@ -182,11 +182,11 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
                 if(_previousBranchAngleBlendWeight > 0 && node.ParentIndex >= 0)
                 {
                     SCNode parentNode = _nodes[node.ParentIndex];
-                    Vector3 previousBranchEdgePos = (node.Position - parentNode.Position).normalized;
+                    Vector3 previousBranchDirection = (node.Position - parentNode.Position).normalized;
 
                     // A weight of 0.3 keeps 70% of the pull toward the attractors and 30% of the
                     // previous segment direction, then renormalizes.
-                    direction = (direction * (1 - _previousBranchAngleBlendWeight)) + (previousBranchEdgePos * _previousBranchAngleBlendWeight);
+                    direction = (direction * (1 - _previousBranchAngleBlendWeight)) + (previousBranchDirection * _previousBranchAngleBlendWeight);
                     direction.Normalize();
                 }
                 else
