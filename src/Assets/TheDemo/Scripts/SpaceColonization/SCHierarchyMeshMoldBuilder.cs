@@ -98,9 +98,7 @@ namespace Assets.TheDemo.Scripts.SpaceColonization
             randBaryCoord /= (randBaryCoord.x + randBaryCoord.y + randBaryCoord.z);
             Vector3 randomPointOnSourceSurface = (vertexes[0] * randBaryCoord.x + vertexes[1] * randBaryCoord.y + vertexes[2] * randBaryCoord.z);
 
-            var result = meshTransform.TransformPoint(randomPointOnSourceSurface);
-
-            return result;
+            return meshTransform.TransformPoint(randomPointOnSourceSurface);
         }
     }
 }
